@@ -1,8 +1,5 @@
 using RDR2;
-using RDR2.Math;
 using RDR2.Native;
-using RDR2.UI;
-using RDR2.Weapons;
 using System;
 using System.Windows.Forms;
 using System.Media;
