@@ -77,8 +77,10 @@ namespace RDR2
 
 		// Run in the game folder. The scripts name their files Windows-style, relative to that folder,
 		// so each file under scripts/'s subfolders is copied to its backslash-joined name there.
+		// SoundPlayer plays to the null sound card of asound.conf.
 		public static List<Script> Start()
 		{
+			Environment.SetEnvironmentVariable("ALSA_CONFIG_PATH", Path.GetFullPath("asound.conf"));
 			foreach (string file in Directory.GetFiles("scripts", "*", SearchOption.AllDirectories))
 			{
 				if (Path.GetDirectoryName(file) != "scripts")
