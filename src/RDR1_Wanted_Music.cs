@@ -70,14 +70,12 @@ namespace RDR1_Wanted_Music
 								soundPlayer = new SoundPlayer();
 								waitforfight = 0;
 
-								// The upper bound is treated as exclusive, so the values are 0..6.
-								// A 0 matches no branch and keeps the previous SoundLocation, or
-								// none on a fresh player. The 7-8 branch cannot be reached from
-								// here.
-								randomint = RDR2.Native.MISC.GET_RANDOM_INT_IN_RANGE(0,7);
+								// The upper bound is exclusive, so the values are 1..8, two for each
+								// track.
+								randomint = RDR2.Native.MISC.GET_RANDOM_INT_IN_RANGE(1,9);
 								
-								// Wait blocks this script for one second, so the wanted check
-								// below sees the state from after the pause.
+								// Wait blocks this script for one second, so the next tick sees the
+								// state from after the pause.
 								Wait(1000); //music was overlapping
 
 								if (randomint> 0 && randomint < 3)
@@ -106,14 +104,13 @@ namespace RDR1_Wanted_Music
 								music = 2;
 							}
 
-							// This check is not an else. If witnesses and a wanted score both
-							// appear in the same tick, a second player replaces the first and the
-							// state ends at 3.
-							if (RDR2.Native.LAW.GET_WANTED_SCORE(Game.Player) > 0)
+							// An else, so that witnesses and a wanted score in the same tick start
+							// only the begin cue; the next tick, in state 2, plays the fight track.
+							else if (RDR2.Native.LAW.GET_WANTED_SCORE(Game.Player) > 0)
 							{
 								soundPlayer = new SoundPlayer();
 
-								randomint = RDR2.Native.MISC.GET_RANDOM_INT_IN_RANGE(0,7);
+								randomint = RDR2.Native.MISC.GET_RANDOM_INT_IN_RANGE(1,9);
 
 								Wait(1000);
 								
@@ -180,10 +177,11 @@ namespace RDR1_Wanted_Music
 							}
 
 							// waitforfight + 100000 is 100 seconds of game time after the
-							// witnesses cleared. The branch currently takes no action, so state 2
-							// only leaves when a wanted score appears.
-							if (Game.GameTime > waitforfight + 100000)
+							// witnesses cleared. Then state 4 waits for a wanted score or for the
+							// law incident to end.
+							if (waitforfight != 0 && Game.GameTime > waitforfight + 100000)
 							{
+								music = 4;
 							}
 								
 							break;
@@ -193,10 +191,9 @@ namespace RDR1_Wanted_Music
 							RDR2.Native.AUDIO.TRIGGER_MUSIC_EVENT("MLLR5_STOP");
 							if (RDR2.Native.LAW.GET_WANTED_SCORE(Game.Player) < 1 && RDR2.Native.LAW.GET_WANTED_SCORE(Game.Player) > -1)
 							{
+								RDR2.Native.AUDIO.SET_AUDIO_FLAG("OpenWorldMusicDisabled", false);
 							}
 							// Either a score below 1 or the incident ending returns to state 1.
-							// Open-world music stays disabled until the next reset through state
-							// 0.
 							if (RDR2.Native.LAW.GET_WANTED_SCORE(Game.Player) < 1)
 							{	
 								soundPlayer.Stop();
