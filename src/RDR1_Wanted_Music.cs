@@ -14,7 +14,7 @@ namespace RDR1_Wanted_Music
 	/// </summary>
 	public class RDR1_Wanted_Music : Script
 	{
-		private SoundPlayer soundPlayer;
+		private SoundPlayer soundPlayer = new SoundPlayer();
 		
         double playtime = 0;
 
@@ -52,7 +52,7 @@ namespace RDR1_Wanted_Music
 							RDR2.Native.AUDIO.SET_AUDIO_FLAG("OpenWorldMusicDisabled", false);
 							// Creating a player here means soundPlayer is non-null before any
 							// later Stop call, including the ones in the death check and
-							// OnShutdown.
+							// OnShutdown; before this state runs, the field's own player takes them.
 							this.soundPlayer = new SoundPlayer();
 							this.soundPlayer.SoundLocation = "scripts\\RDR1_Wanted_Music\\Austin2_Begin.wav";
 							this.soundPlayer.Play();
@@ -116,19 +116,19 @@ namespace RDR1_Wanted_Music
 								
 								if (randomint> 0 && randomint < 3)
 								{
-									this.soundPlayer.SoundLocation = "scripts\\RDR1_Wanted_Music\\Austin_Begin.wav";
+									this.soundPlayer.SoundLocation = "scripts\\RDR1_Wanted_Music\\Austin_Fight.wav";
 								}
 								if (randomint > 2 && randomint < 5)
 								{
-									this.soundPlayer.SoundLocation = "scripts\\RDR1_Wanted_Music\\Elizabeth_Begin.wav";
+									this.soundPlayer.SoundLocation = "scripts\\RDR1_Wanted_Music\\Elizabeth_Fight.wav";
 								}
 								if (randomint > 4 && randomint < 7)
 								{
-									this.soundPlayer.SoundLocation = "scripts\\RDR1_Wanted_Music\\Austin2_Begin.wav";
+									this.soundPlayer.SoundLocation = "scripts\\RDR1_Wanted_Music\\Austin2_Fight.wav";
 								}
 								if (randomint > 6 && randomint < 9)
 								{
-									this.soundPlayer.SoundLocation = "scripts\\RDR1_Wanted_Music\\Elizabeth2_Begin.wav";
+									this.soundPlayer.SoundLocation = "scripts\\RDR1_Wanted_Music\\Elizabeth2_Fight.wav";
 								}
 
 								this.soundPlayer.PlayLooping();
@@ -201,6 +201,7 @@ namespace RDR1_Wanted_Music
 							}
 							if (RDR2.Native.LAW.IS_LAW_INCIDENT_ACTIVE(Game.Player) == false)
 							{	
+								RDR2.Native.AUDIO.SET_AUDIO_FLAG("OpenWorldMusicDisabled", false);
 								soundPlayer.Stop();
 								music = 1;
 							}

@@ -108,11 +108,11 @@ namespace RDR1_Wanted_Music.Tests
 		}
 
 		[Fact]
-		public void WantedFromIdleLoopsTheBeginTrackOfThePick()
+		public void WantedFromIdleLoopsTheFightTrackOfThePick()
 		{
 			MISC.Random = new Pick(true);
 			StartWantedMusic();
-			Assert.Equal(Track("Elizabeth2_Begin"), Sound.SoundLocation);
+			Assert.Equal(Track("Elizabeth2_Fight"), Sound.SoundLocation);
 			Assert.False(Stopped);
 			Assert.Equal(3, Field<int>("music"));
 		}
@@ -183,10 +183,9 @@ namespace RDR1_Wanted_Music.Tests
 			Tick();
 			Assert.True(Stopped);
 			Assert.Equal(1, Field<int>("music"));
-			if (scoreGone)
-			{
-				Assert.False(AUDIO.Flags["OpenWorldMusicDisabled"]);
-			}
+			Host.WantedScore = 0;
+			Tick();
+			Assert.False(AUDIO.Flags["OpenWorldMusicDisabled"]);
 		}
 
 		[Fact]
@@ -199,6 +198,9 @@ namespace RDR1_Wanted_Music.Tests
 			Assert.Empty(AUDIO.Flags);
 			Assert.Equal(0, Field<int>("music"));
 			Assert.Equal(1, Field<int>("deathcheck"));
+			script.RaiseTick();
+			Assert.Equal(0, Field<int>("deathcheck"));
+			script.RaiseAborted();
 		}
 
 		[Fact]
