@@ -270,7 +270,6 @@ namespace RDR1_Wanted_Music
 
 		private void OnShutdown(object sender, EventArgs e)
 		{
-			bool flag = true;
 			this.soundPlayer.Stop();
 		}
 
